@@ -249,12 +249,12 @@ namespace SoEasy.UI.Controls.Grid
 			((ISupportInitialize)this).EndInit();
 		}
 
-		protected override void OnCurrentCellDirtyStateChanged(EventArgs e)
+		protected override void OnCellMouseUp(DataGridViewCellMouseEventArgs e)
 		{
-			base.OnCurrentCellDirtyStateChanged(e);
-			if (base.IsCurrentCellDirty && base.CurrentCell is DataGridViewCheckBoxCell)
+			base.OnCellMouseUp(e);
+			if (base.IsCurrentCellInEditMode && base.CurrentCell is DataGridViewCheckBoxCell)
 			{
-				base.CommitEdit(DataGridViewDataErrorContexts.Commit);
+				base.EndEdit();
 				(base.CurrentRow.DataBoundItem as IEditableObject)?.EndEdit();
 			}
 		}
