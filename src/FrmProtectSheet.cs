@@ -122,6 +122,9 @@ namespace ProtectSheet
 			FrmInputPwd frmInputPwd = new FrmInputPwd(locked);
 			frmInputPwd.ShowDialog();
 			string pwd = frmInputPwd.Pwd;
+			bool isSelect = frmInputPwd.IsSelect;
+			// A dialog shown modally is not disposed when it closes.
+			frmInputPwd.Dispose();
 			string text = locked ? "保护" : "取消保护";
 			// Pwd is null when the dialog closed without a valid OK, which counts as a cancel.
 			if (pwd != null)
@@ -136,7 +139,7 @@ namespace ProtectSheet
 						this.excel.GetSheet(row["SheetName"].ToString());
 						if (locked)
 						{
-							this.excel.Protect(pwd, frmInputPwd.IsSelect);
+							this.excel.Protect(pwd, isSelect);
 						}
 						else
 						{
