@@ -58,23 +58,23 @@ namespace ProtectSheet
 		{
 			// Both fields are trimmed, so leading or trailing spaces never become part of the
 			// password.
-			string text = this.txtPwd.Text.Trim();
-			string text2 = this.txtRePwd.Text.Trim();
+			string pwd = this.txtPwd.Text.Trim();
+			string rePwd = this.txtRePwd.Text.Trim();
 			Validate validate = new Validate();
-			validate.AddRequired(text, "请输入密码！");
+			validate.AddRequired(pwd, "请输入密码！");
 			if (this.isLock)
 			{
-				validate.AddRequired(text2, "请输入确认密码！");
+				validate.AddRequired(rePwd, "请输入确认密码！");
 			}
 			if (validate.IsValid())
 			{
 				// Only locking asks for a confirmation, so the match is checked only then.
-				if (text != text2 && this.isLock)
+				if (pwd != rePwd && this.isLock)
 				{
 					MsgBox.Alert("确认密码不一致！");
 					return;
 				}
-				this.Pwd = text;
+				this.Pwd = pwd;
 				this.IsSelect = this.checkSelect.Checked;
 				base.Close();
 			}
