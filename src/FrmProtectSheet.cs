@@ -88,9 +88,9 @@ namespace ProtectSheet
 					this.dtSheets.Clear();
 					this.excel.Open(url, false);
 					Dictionary<string, bool> protectSheets = this.excel.GetProtectSheets();
-					foreach (string current in protectSheets.Keys)
+					foreach (string sheetName in protectSheets.Keys)
 					{
-						this.dtSheets.AddRow(true, current, protectSheets[current]);
+						this.dtSheets.AddRow(true, sheetName, protectSheets[sheetName]);
 					}
 					// Rows are added checked, so the select-all box is set to match them.
 					this.checkAll.Checked = true;
@@ -125,11 +125,11 @@ namespace ProtectSheet
 			bool isSelect = frmInputPwd.IsSelect;
 			// A dialog shown modally is not disposed when it closes.
 			frmInputPwd.Dispose();
-			string text = locked ? "保护" : "取消保护";
+			string operation = locked ? "保护" : "取消保护";
 			// Pwd is null when the dialog closed without a valid OK, which counts as a cancel.
 			if (pwd != null)
 			{
-				StringBuilder stringBuilder = new StringBuilder();
+				StringBuilder errors = new StringBuilder();
 				foreach (DataRow row in checkTable.Rows)
 				{
 					try
@@ -148,21 +148,14 @@ namespace ProtectSheet
 					}
 					catch (Exception ex)
 					{
-						stringBuilder.AppendLine(string.Concat(new string[]
-						{
-							text,
-							"工作表：",
-							row["SheetName"].ToString(),
-							"失败！",
-							ex.Message
-						}));
+						errors.AppendLine(operation + "工作表：" + row["SheetName"].ToString() + "失败！" + ex.Message);
 					}
 				}
 				// If any sheet fails, nothing is saved and the workbook stays open, so the user
 				// can retry with the grid unchanged.
-				if (stringBuilder.Length > 0)
+				if (errors.Length > 0)
 				{
-					MsgBox.Alert(stringBuilder.ToString());
+					MsgBox.Alert(errors.ToString());
 					return;
 				}
 				// After saving, the workbook is closed and the grid cleared, so no stale
@@ -171,7 +164,7 @@ namespace ProtectSheet
 				this.excel.Close();
 				this.dtSheets.Clear();
 				this.selectDialog1.Text = "";
-				MsgBox.Alert("批量" + text + "工作表成功！");
+				MsgBox.Alert("批量" + operation + "工作表成功！");
 			}
 		}
 
