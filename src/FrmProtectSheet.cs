@@ -69,14 +69,14 @@ namespace ProtectSheet
 
 		private void selectDialog1_OnSelectDialogOk(object sender, string url)
 		{
-			this.btnSelectFile(url);
+			this.OpenFile(url);
 		}
 
 		/// <summary>
 		/// Null means no file was picked. The previous workbook is closed and its rows cleared
 		/// before the new file opens, so the grid never mixes sheets from two files.
 		/// </summary>
-		private void btnSelectFile(string url)
+		private void OpenFile(string url)
 		{
 			if (url != null)
 			{
