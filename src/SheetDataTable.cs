@@ -18,12 +18,12 @@ namespace ProtectSheet
 		/// IsProtect is stored as display text rather than a bool, so anything reading it back must
 		/// compare those strings.
 		/// </summary>
-		public void AddRow(bool isChecked, string sheetName, bool IsProtect)
+		public void AddRow(bool isChecked, string sheetName, bool isProtect)
 		{
 			DataRow dataRow = base.NewRow();
 			dataRow["Checked"] = isChecked;
 			dataRow["SheetName"] = sheetName;
-			dataRow["IsProtect"] = (IsProtect ? "已保护" : "未保护");
+			dataRow["IsProtect"] = (isProtect ? "已保护" : "未保护");
 			base.Rows.Add(dataRow);
 		}
 	}
